@@ -62,7 +62,7 @@ namespace MergeWithCodeReviewTrigger
             foreach (string branch in branches)
             {
                 string[] branchInfo = StringHelper.Clean(branch).Split(':');
-                if (branchInfo[1] == fullBranchName)
+                if (string.Equals(branchInfo[1], fullBranchName, StringComparison.OrdinalIgnoreCase))
                     return branchInfo[0];
             }
             return string.Empty;

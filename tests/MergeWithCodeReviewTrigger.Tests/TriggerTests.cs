@@ -13,9 +13,9 @@ namespace MergeWithCodeReviewTrigger.Tests
             string data = Path.GetTempFileName();
             File.WriteAllLines(data, new string[]
             {
-                "branch default@localhost:8087 id=11 name=/main/task001",
+                "branch default@localhost:8087 id=11 name=/main/SCM-12",
                 "review default@localhost:8087 id=21 targetid=11 status=1",
-                "branch default@localhost:8087 id=10 name=/main/dev/task001",
+                "branch default@localhost:8087 id=10 name=/main/dev/SCM-12",
                 "branch default@localhost:8087 id=12 name=/main/task002",
                 "review default@localhost:8087 id=22 targetid=12 status=0"
             });
@@ -38,15 +38,15 @@ namespace MergeWithCodeReviewTrigger.Tests
         public void ApprovedBranchMergesAndUnderReviewBranchIsStopped()
         {
             string output;
-            Assert.Equal(0, Run("cs:5@br:/main/task001@default@localhost:8087", true, out output));
+            Assert.Equal(0, Run("cs:5@br:/main/SCM-12@default@localhost:8087", true, out output));
             Assert.Equal(string.Empty, output);
             Assert.Equal(1, Run("cs:7@br:/main/task002@default@localhost:8087", true, out output));
             Assert.Equal("Approved code review not found for branch:/main/task002 (branchid:12)\n", output);
         }
 
         [Theory]
-        [InlineData("cs:6@br:/main/dev/task001@default@localhost:8087", true, "/main/dev/task001 (branchid:10)")]
-        [InlineData("cs:5@br:/main/task001@def'ault@localhost:8087", false, "/main/task001 (branchid:)")]
+        [InlineData("cs:6@br:/main/dev/SCM-12@default@localhost:8087", true, "/main/dev/SCM-12 (branchid:10)")]
+        [InlineData("cs:5@br:/main/SCM-12@def'ault@localhost:8087", false, "/main/SCM-12 (branchid:)")]
         public void SourceWithoutItsOwnApprovedReviewIsStopped(string source, bool cmOnPath, string branch)
         {
             string output;
