@@ -9,15 +9,15 @@ namespace MergeWithCodeReviewTrigger
         static int Main(string[] args)
         {
             string[] sourceInfo = Environment.GetEnvironmentVariable("PLASTIC_MERGE_SOURCE").Split('@');
-            string server = sourceInfo[1].Substring(sourceInfo[1].IndexOf(':') + 1);
+            string fullBranchName = sourceInfo[1].Substring(sourceInfo[1].IndexOf(':') + 1);
             string repoSpec = sourceInfo[2] + "@" + sourceInfo[3];
-            string shortBranchName = server.Substring(server.LastIndexOf('/') + 1);
-            string branchId = GetBranchIdFromName(server, shortBranchName, repoSpec);
+            string shortBranchName = fullBranchName.Substring(fullBranchName.LastIndexOf('/') + 1);
+            string branchId = GetBranchIdFromName(fullBranchName, shortBranchName, repoSpec);
 
             if (!HasBranchCodeReviewApproved(branchId, repoSpec))
             {
                 Console.WriteLine(string.Format("Approved code review not found for branch:{0} (branchid:{1})",
-                    server, branchId));
+                    fullBranchName, branchId));
                 return 1;
             }
             return 0;
