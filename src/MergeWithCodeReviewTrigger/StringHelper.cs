@@ -29,8 +29,7 @@ namespace MergeWithCodeReviewTrigger
                 }
                 else
                 {
-                    string charstr = cmdresult.Substring(cmdresult.Length - 1);
-                    if (charstr.Equals("\n"))
+                    if (cmdresult.Substring(cmdresult.Length - 1).Equals("\n"))
                         cmdresult = cmdresult.Substring(0, cmdresult.Length - 1);
                 }
             }
@@ -45,7 +44,7 @@ namespace MergeWithCodeReviewTrigger
             {
                 for (int i = 0; i < resultlist.Count; i++)
                 {
-                    resultlist[i] = (((string)resultlist[i]).ToLower());
+                    resultlist[i] = ((string)resultlist[i]).ToLower();
                 }
             }
             return resultlist;
